@@ -82,6 +82,8 @@ namespace WindowsServiceServer
             await WebAppHostHubSignalR.Instance.Start();
             EndpointRetaguardaStatusReplicacaoService.Instance.Start();
             Captura.ProcessarXmlUploadService.Instance.Start();
+            Captura.EnvioXmlDownloadService.Instance.Start();
+            Captura.RecebimentoUploadXmlService.Instance.Start();
         }
 
         /// <summary>

@@ -10,8 +10,6 @@ using System.Data.SqlClient;
 using LogServiceLibrary;
 using WindowsServiceServer.Util;
 using WindowsServiceServer.Hubs;
-using SharedWindowsServiceServices;
-using WindowsServiceServer.Dao;
 using SharedWindowsServicesUtilities;
 using System.Data.Entity.Infrastructure;
 

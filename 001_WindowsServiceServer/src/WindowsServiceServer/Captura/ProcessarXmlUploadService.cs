@@ -9,9 +9,6 @@ using System.Linq;
 using System.Xml;
 using LogServiceLibrary;
 using SharedWindowsServicesUtilities;
-using WindowsServiceServer.Util.ThreadUtil;
-using WindowsServiceServer.Dao;
-using SharedWindowsServiceServices;
 
 namespace WindowsServiceServer.Captura
 {

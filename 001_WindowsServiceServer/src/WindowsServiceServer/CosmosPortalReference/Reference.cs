@@ -1123,6 +1123,69 @@ namespace WindowsServiceServer.CosmosPortalReference {
     }
 
 
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="dto_workflow_integracao", Namespace="http://schemas.datacontract.org/2004/07/cosmos_protected_classes")]
+    [System.SerializableAttribute()]
+    public partial class dto_workflow_integracao : object {
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="dto_busca_notificacao", Namespace="http://schemas.datacontract.org/2004/07/cosmos_protected_classes")]
+    [System.SerializableAttribute()]
+    public partial class dto_busca_notificacao : object {
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="dto_resposta_notificacao", Namespace="http://schemas.datacontract.org/2004/07/cosmos_protected_classes")]
+    [System.SerializableAttribute()]
+    public partial class dto_resposta_notificacao : object {
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="dto_notificacao_acao", Namespace="http://schemas.datacontract.org/2004/07/cosmos_protected_classes")]
+    [System.SerializableAttribute()]
+    public partial class dto_notificacao_acao : object {
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="dto_conferencia", Namespace="http://schemas.datacontract.org/2004/07/cosmos_protected_classes")]
+    [System.SerializableAttribute()]
+    public partial class dto_conferencia : object {
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="dto_consulta_conferencia", Namespace="http://schemas.datacontract.org/2004/07/cosmos_protected_classes")]
+    [System.SerializableAttribute()]
+    public partial class dto_consulta_conferencia : object {
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="dto_checkin", Namespace="http://schemas.datacontract.org/2004/07/cosmos_protected_classes")]
+    [System.SerializableAttribute()]
+    public partial class dto_checkin : object {
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="dto_questionario", Namespace="http://schemas.datacontract.org/2004/07/cosmos_protected_classes")]
+    [System.SerializableAttribute()]
+    public partial class dto_questionario : object {
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="dto_autocomplete", Namespace="http://schemas.datacontract.org/2004/07/cosmos_protected_classes")]
+    [System.SerializableAttribute()]
+    public partial class dto_autocomplete : object {
+    }
+    
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [System.ServiceModel.ServiceContractAttribute(ConfigurationName="CosmosPortalReference.IMobile_integracao")]
     public interface IMobile_integracao {

@@ -37,8 +37,8 @@ namespace WindowsServiceServer.Hubs
             {
                 case 1: //COSMOS
                     using (Mobile_integracaoClient Cosmosclient = new Mobile_integracaoClient()) {
-                        dto_usuario_integracao user = new dto_usuario_integracao { LOGIN = User, SENHA = Password };
-                        result = (await Cosmosclient.validarUsuarioAsync(user)).USUARIO != 0;
+                        dto_usuario_integracao user = new dto_usuario_integracao { codigo = User, senha = Password };
+                        result = Convert.ToInt32((await Cosmosclient.validarUsuarioAsync(user)).codigo) != 0;
                     }
                     break;
                 default:

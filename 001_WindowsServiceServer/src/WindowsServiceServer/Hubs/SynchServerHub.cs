@@ -303,6 +303,7 @@ namespace WindowsServiceServer.Hubs
             {
                 return new Tuple<Boolean, string>(false, "Não há dados Pendentes para Download.");
             }
+            TotalArquivos = Endpoint.QuantidadePendente;
 
             return new Tuple<Boolean, string>(true, "Dados Pendentes para Download.(" + TotalArquivos.ToString() + " Linhas).");
         }
