@@ -1,10 +1,12 @@
 // Stand-in for Topshelf (not served here): a console host with only the members Program.cs calls.
-// No argument (or "run") runs the service until Ctrl+C or HostControl.Stop(); "install" runs the
+// No argument (or "run") runs the service until Ctrl+C (SIGINT), SIGTERM or HostControl.Stop(); "install" runs the
 // BeforeInstall and AfterInstall actions. There is no Windows service manager on this machine, so
 // the service settings (account, names, recovery, dependencies) are accepted and not acted on.
 using System;
 using System.Linq;
 using System.Threading;
+using Mono.Unix;
+using Mono.Unix.Native;
 using Topshelf.ServiceConfigurators;
 
 namespace Topshelf
@@ -84,7 +86,11 @@ namespace Topshelf
                 }
 
                 AppDomain.CurrentDomain.UnhandledException += (s, e) => host.AoErro(e.ExceptionObject as Exception);
-                Console.CancelKeyPress += (s, e) => { e.Cancel = true; host.Stop(); };
+                new Thread(() =>
+                {
+                    UnixSignal.WaitAny(new[] { new UnixSignal(Signum.SIGINT), new UnixSignal(Signum.SIGTERM) });
+                    host.Stop();
+                }) { IsBackground = true }.Start();
                 if (!host.Iniciar(host))
                 {
                     Console.Error.WriteLine("Service '{0}' failed to start.", host.ServiceName);
