@@ -21,8 +21,8 @@ while (true)
     try
     {
         var envelope = XElement.Load(context.Request.InputStream);
-        var pedido = envelope.Descendants().FirstOrDefault(e => e.Name.LocalName == "validarUsuario");
-        if (pedido == null)
+        var pedido = envelope.Descendants().First(e => e.Name.LocalName == "Body").Elements().First();
+        if (context.Request.Headers["SOAPAction"]?.Trim('"') != "http://tempuri.org/IMobile_integracao/validarUsuario")
         {
             Responder(context, 500, Falha("Operação não disponível neste stand-in."));
             continue;
@@ -33,9 +33,11 @@ while (true)
         string codigo = usuario == null ? "0" : (string)usuario.Attribute("codigo");
         string nome = usuario == null ? "" : (string)usuario.Attribute("nome");
         Console.WriteLine("validarUsuario(" + login + "): codigo " + codigo);
+        // The answer's wrapper is named after the request's (Mono's WCF client names it after the Async method).
+        string operacao = pedido.Name.LocalName;
         Responder(context, 200,
-            "<validarUsuarioResponse xmlns=\"http://tempuri.org/\"><validarUsuarioResult xmlns:a=\"http://schemas.datacontract.org/2004/07/cosmos_protected_classes\">" +
-            "<a:codigo>" + codigo + "</a:codigo><a:nome>" + SecurityElement.Escape(nome) + "</a:nome></validarUsuarioResult></validarUsuarioResponse>");
+            "<" + operacao + "Response xmlns=\"http://tempuri.org/\"><" + operacao + "Result xmlns:a=\"http://schemas.datacontract.org/2004/07/cosmos_protected_classes\">" +
+            "<a:codigo>" + codigo + "</a:codigo><a:nome>" + SecurityElement.Escape(nome) + "</a:nome></" + operacao + "Result></" + operacao + "Response>");
     }
     catch (Exception ex)
     {

@@ -106,12 +106,12 @@ namespace WindowsServiceServer.Tests
             using (var conexao = e.Conexao("SynchServerHub", out proxy))
             {
                 int pedidos = 0;
-                proxy.On<int, Guid>("SendOneXmlToServer", (timeout, identificador) =>
+                proxy.On<int, Guid>("SendOneXmlToServer", async (timeout, identificador) =>
                 {
                     long registro = Interlocked.Increment(ref pedidos) <= 2 ? pedidos : 0;
                     if (registro != 0)
-                        proxy.Invoke<Tuple<bool, string>>("UploadXml", registro, "<pedido" + registro + "/>").Wait();
-                    proxy.Invoke<bool>("SendClientResponse", identificador, Tuple.Create(true, "Enviado.", registro));
+                        await proxy.Invoke<Tuple<bool, string>>("UploadXml", registro, "<pedido" + registro + "/>");
+                    await proxy.Invoke<bool>("SendClientResponse", identificador, Tuple.Create(true, "Enviado.", registro));
                 });
                 conexao.Start().Wait();
 

@@ -171,7 +171,7 @@ namespace WindowsServiceServer.Tests
         }
 
         [Fact]
-        public void Dashboard_EndpointConectadasGrupoELogin()
+        public void Dashboard_EndpointConectadasEGrupo()
         {
             var conectada = NovaEndpoint();
             var desconectada = NovaEndpoint();
@@ -190,10 +190,6 @@ namespace WindowsServiceServer.Tests
                 Assert.Equal(0, status.Single(s => s.EndPoint == desconectada.Numero).Status);
 
                 dashboard.Invoke("JoinToGroup", "Dashboard").Wait();
-
-                Assert.True(dashboard.Invoke<bool>("Login", 1, "admin", "admin123").Result);
-                Assert.False(dashboard.Invoke<bool>("Login", 1, "admin", "errada").Result);
-                Assert.False(dashboard.Invoke<bool>("Login", 2, "admin", "admin123").Result);
             }
         }
     }

@@ -142,11 +142,11 @@ namespace WindowsServiceServer.Tests
     }
 
     /// <summary>
-    /// Login SQL do stand-in do SQL Server (stubs/SqlServer).
+    /// Login SQL do stand-in do SQL Server (stubs/SqlServer/settings.json).
     /// </summary>
     public static class Login
     {
         public static string Usuario = "sa";
-        public static string Senha = "TROCAR";
+        public static string Senha = "Velvatix2026";
     }
 }

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using LogServiceLibrary;
+using Microsoft.AspNet.SignalR.Client;
 using Nini.Config;
 using WindowsUI_WindowsService_SharedServer.IPC.DTO;
 using Xunit;
@@ -18,8 +19,9 @@ namespace WindowsServiceServer.Tests
     [Collection("Executavel")]
     public class ExecutavelTests
     {
-        static readonly string Exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "WindowsServiceServer.exe");
-        static readonly string ArquivoLog = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Logs", "SelnerelSyncServerService_" + DateTime.Now.ToString("yyyyMMdd") + ".log");
+        static readonly string Pasta = Path.GetDirectoryName(typeof(ExecutavelTests).Assembly.Location);
+        static readonly string Exe = Path.Combine(Pasta, "WindowsServiceServer.exe");
+        static readonly string ArquivoLog = Path.Combine(Pasta, "Logs", "SelnerelSyncServerService_" + DateTime.Now.ToString("yyyyMMdd") + ".log");
 
         static Process Iniciar(string argumentos)
         {
@@ -43,14 +45,30 @@ namespace WindowsServiceServer.Tests
             EscreverConfiguracao();
             long inicio = File.Exists(ArquivoLog) ? new FileInfo(ArquivoLog).Length : 0;
             using (var servico = Iniciar(""))
+            try
             {
                 string linha;
                 while ((linha = servico.StandardOutput.ReadLine()) != null && !linha.StartsWith("Serviço 'ouvindo' no endereço")) { }
                 Assert.Equal("Serviço 'ouvindo' no endereço http://127.0.0.1:8088", linha);
                 Aguardar(() => LogDesde(inicio).Contains("Host do IPC (SelnerelSyncWCFServiceRetaguardaIPC) aberto com Sucesso."), 10);
 
+                // Login do Dashboard pelo Portal Cosmos, com o endpoint do cliente WCF do app.config do executável.
+                using (var conexao = new HubConnection(Url))
+                {
+                    var dashboard = conexao.CreateHubProxy("SynchDashBoardHub");
+                    conexao.Start().Wait();
+                    Assert.True(dashboard.Invoke<bool>("Login", 1, "admin", "admin123").Result);
+                    Assert.False(dashboard.Invoke<bool>("Login", 1, "admin", "errada").Result);
+                    Assert.False(dashboard.Invoke<bool>("Login", 2, "admin", "admin123").Result);
+                }
+
                 Process.Start("kill", "-INT " + servico.Id).WaitForExit();
                 Assert.True(servico.WaitForExit(20000));
+            }
+            finally
+            {
+                if (!servico.HasExited)
+                    servico.Kill();
             }
             var log = LogDesde(inicio);
             Assert.Contains("Versão:", log);

@@ -38,7 +38,7 @@ namespace WindowsServiceServer.Hubs
                 case 1: //COSMOS
                     using (Mobile_integracaoClient Cosmosclient = new Mobile_integracaoClient()) {
                         dto_usuario_integracao user = new dto_usuario_integracao { codigo = User, senha = Password };
-                        result = Convert.ToInt32((await Cosmosclient.validarUsuarioAsync(user)).codigo) != 0;
+                        result = Convert.ToInt32(Cosmosclient.validarUsuario(user).codigo) != 0;
                     }
                     break;
                 default:
