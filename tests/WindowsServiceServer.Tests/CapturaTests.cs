@@ -29,13 +29,13 @@ namespace WindowsServiceServer.Tests
             Executar("CREATE TABLE TESTE_REPLICACAO (CODIGO INT PRIMARY KEY, NOME VARCHAR(50))");
             Executar("INSERT INTO TESTE_REPLICACAO (CODIGO, NOME) VALUES (1, 'antigo'), (2, 'apagar')");
             var e = NovaEndpoint();
-            EndpointRetaguardaStatusReplicacaoService.Instance.Refresh();
+            Atualizar();
             Upload(e,
                 "<Transacao Tabela=\"TESTE_REPLICACAO\" TipoComando=\"I\"><Chaves><KeyName>CODIGO</KeyName></Chaves>" +
                 "<Linha><CODIGO>1</CODIGO><NOME>D'Ávila</NOME></Linha><Linha><CODIGO>3</CODIGO><NOME>novo</NOME></Linha></Transacao>",
                 "<Transacao Tabela=\"TESTE_REPLICACAO\" TipoComando=\"D\"><Chaves><KeyName>CODIGO</KeyName></Chaves><Linha><CODIGO>2</CODIGO></Linha></Transacao>");
 
-            EndpointRetaguardaStatusReplicacaoService.Instance.Refresh();
+            Atualizar();
             Aguardar(() => Consultar("SELECT 1 FROM ERPM_UPLOAD WHERE ENDPOINT = @p0 AND IMPORTADO = 'N'", e.Numero).Count == 0, 30);
             var linhas = Consultar("SELECT CODIGO, NOME FROM TESTE_REPLICACAO ORDER BY CODIGO");
             Assert.Equal(new[] { "1:D'Ávila", "3:novo" }, linhas.Select(l => l[0] + ":" + l[1]));
@@ -45,10 +45,10 @@ namespace WindowsServiceServer.Tests
         public void ProcessarXmlUpload_XmlInvalidoRegistraErroEMantemPendente()
         {
             var e = NovaEndpoint();
-            EndpointRetaguardaStatusReplicacaoService.Instance.Refresh();
+            Atualizar();
             Upload(e, "<Transacao Tabela=\"TESTE_REPLICACAO\" TipoComando=\"I\"><Linha><CODIGO>9</CODIGO></Linha></Transacao>");
 
-            EndpointRetaguardaStatusReplicacaoService.Instance.Refresh();
+            Atualizar();
             Aguardar(() => Consultar("SELECT 1 FROM ENDPOINT_STATUS_REPLICACOES WHERE ENDPOINT = @p0 AND ERRO_PROCESSAMENTO_UPLOAD IS NOT NULL", e.Numero).Count == 1, 30);
             var status = Consultar("SELECT ERRO_PROCESSAMENTO_UPLOAD, REGISTRO_ERRO_PROCESSAMENTO_UPLOAD FROM ENDPOINT_STATUS_REPLICACOES WHERE ENDPOINT = @p0", e.Numero).Single();
             Assert.Equal(new object[] { "Não ha definição de chaves primarias no XML passado como parâmetro.", 1m }, status);
@@ -60,7 +60,7 @@ namespace WindowsServiceServer.Tests
         {
             var e = NovaEndpoint();
             Executar("INSERT INTO ERPM_DOWNLOAD (DATA_HORA, CONTEUDO, ENVIADO, GUID, ENDPOINT) VALUES (GETDATE(), '<download/>', 'N', NEWID(), @p0)", e.Numero);
-            EndpointRetaguardaStatusReplicacaoService.Instance.Refresh();
+            Atualizar();
             IHubProxy proxy;
             using (var conexao = e.Conexao("SynchServerHub", out proxy))
             {
@@ -71,7 +71,7 @@ namespace WindowsServiceServer.Tests
                     proxy.Invoke<bool>("SendClientResponse", identificador, Tuple.Create(true, "Recebido."));
                 });
                 conexao.Start().Wait();
-                EndpointRetaguardaStatusReplicacaoService.Instance.Refresh();
+                Atualizar();
 
                 Aguardar(() => Consultar("SELECT 1 FROM ENDPOINT_STATUS_REPLICACOES WHERE ENDPOINT = @p0 AND DATA_ULTIMA_CONEXAO_SUCESSO_DOWNLOAD IS NOT NULL", e.Numero).Count == 1, 30);
                 Assert.Equal("<download/>", recebido);
@@ -84,12 +84,12 @@ namespace WindowsServiceServer.Tests
         {
             var e = NovaEndpoint();
             Executar("INSERT INTO ERPM_DOWNLOAD (DATA_HORA, CONTEUDO, ENVIADO, GUID, ENDPOINT) VALUES (GETDATE(), '<download/>', 'N', NEWID(), @p0)", e.Numero);
-            EndpointRetaguardaStatusReplicacaoService.Instance.Refresh();
+            Atualizar();
             IHubProxy proxy;
             using (var conexao = e.Conexao("SynchServerHub", out proxy))
             {
                 conexao.Start().Wait();
-                EndpointRetaguardaStatusReplicacaoService.Instance.Refresh();
+                Atualizar();
 
                 Aguardar(() => Consultar("SELECT 1 FROM ENDPOINT_STATUS_REPLICACOES WHERE ENDPOINT = @p0 AND ERRO_DOWNLOAD IS NOT NULL", e.Numero).Count == 1, 30);
                 Assert.Contains("TimeOut", (string)Consultar("SELECT ERRO_DOWNLOAD FROM ENDPOINT_STATUS_REPLICACOES WHERE ENDPOINT = @p0", e.Numero).Single()[0]);
@@ -101,7 +101,7 @@ namespace WindowsServiceServer.Tests
         public void RecebimentoUploadXml_PedeXmlsAteNaoHaverMais()
         {
             var e = NovaEndpoint();
-            EndpointRetaguardaStatusReplicacaoService.Instance.Refresh();
+            Atualizar();
             IHubProxy proxy;
             using (var conexao = e.Conexao("SynchServerHub", out proxy))
             {

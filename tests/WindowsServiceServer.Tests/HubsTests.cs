@@ -56,7 +56,7 @@ namespace WindowsServiceServer.Tests
         public void SynchServerHub_ConexaoAceitaRastreadaEDesconectada()
         {
             var e = NovaEndpoint();
-            EndpointRetaguardaStatusReplicacaoService.Instance.Refresh();
+            Atualizar();
             string mensagemUI = null;
             Action<string> ui = m => { if (m.Contains(e.Numero.ToString())) mensagemUI = m; };
             WindowsServiceServerRetaguardaHostIPC.Instance.OnClientStateChanged += ui;
@@ -69,8 +69,8 @@ namespace WindowsServiceServer.Tests
                 Assert.Equal("Endpoint " + e.Numero + " Conectada.", mensagemUI);
 
                 conexao.Stop();
-                Aguardar(() => !SynchServerHub.CurrentConnections.Any(c => c.Endpoint == e.Numero), 10);
-                Assert.Equal("Endpoint " + e.Numero + " Desconectada.", mensagemUI);
+                Aguardar(() => mensagemUI == "Endpoint " + e.Numero + " Desconectada.", 10);
+                Assert.DoesNotContain(SynchServerHub.CurrentConnections, c => c.Endpoint == e.Numero);
             }
             finally
             {
@@ -83,7 +83,7 @@ namespace WindowsServiceServer.Tests
         {
             var e = NovaEndpoint();
             var naoCadastrada = new Endpoint { Numero = -7, ServerToken = Guid.NewGuid(), LocalToken = Guid.NewGuid() };
-            EndpointRetaguardaStatusReplicacaoService.Instance.Refresh();
+            Atualizar();
 
             Assert.Equal("Token Inválido para essa Endpoint (Endpoint:" + e.Numero + ").", MotivoDesconexao(e, Guid.NewGuid()));
             Assert.Equal("Endpoint com código -7 não Cadastrada não Servidor Retaguarda.", MotivoDesconexao(naoCadastrada, null));
@@ -109,7 +109,7 @@ namespace WindowsServiceServer.Tests
         public void UploadXml_GravaLinhaPendente()
         {
             var e = NovaEndpoint();
-            EndpointRetaguardaStatusReplicacaoService.Instance.Refresh();
+            Atualizar();
             IHubProxy proxy;
             using (var conexao = e.Conexao("SynchServerHub", out proxy))
             {
@@ -128,7 +128,7 @@ namespace WindowsServiceServer.Tests
             var e = NovaEndpoint();
             foreach (var xml in new[] { "<primeiro/>", "<segundo/>" })
                 Executar("INSERT INTO ERPM_DOWNLOAD (DATA_HORA, CONTEUDO, ENVIADO, GUID, ENDPOINT) VALUES (GETDATE(), @p0, 'N', NEWID(), @p1)", xml, e.Numero);
-            EndpointRetaguardaStatusReplicacaoService.Instance.Refresh();
+            Atualizar();
             IHubProxy proxy;
             using (var conexao = e.Conexao("SynchServerHub", out proxy))
             {
@@ -145,7 +145,7 @@ namespace WindowsServiceServer.Tests
                 }
                 Assert.Equal(Tuple.Create(true, false, 0L, ""), proxy.Invoke<Tuple<bool, bool, long, string>>("DownloadXml").Result);
 
-                EndpointRetaguardaStatusReplicacaoService.Instance.Refresh();
+                Atualizar();
                 Assert.Equal(Tuple.Create(false, "Não há dados Pendentes para Download."), proxy.Invoke<Tuple<bool, string>>("CanDownloadXML").Result);
             }
         }
@@ -154,7 +154,7 @@ namespace WindowsServiceServer.Tests
         public void UpdateEndpointStatusReplicacoes_GravaErroESucesso()
         {
             var e = NovaEndpoint();
-            EndpointRetaguardaStatusReplicacaoService.Instance.Refresh();
+            Atualizar();
             IHubProxy proxy;
             using (var conexao = e.Conexao("SynchServerHub", out proxy))
             {
@@ -175,7 +175,7 @@ namespace WindowsServiceServer.Tests
         {
             var conectada = NovaEndpoint();
             var desconectada = NovaEndpoint();
-            EndpointRetaguardaStatusReplicacaoService.Instance.Refresh();
+            Atualizar();
             IHubProxy synch;
             using (var conexaoEndpoint = conectada.Conexao("SynchServerHub", out synch))
             using (var conexao = new HubConnection(Url))

@@ -68,6 +68,20 @@ namespace WindowsServiceServer.Tests
             }
         }
 
+        /// <summary>
+        /// Atualização dos cadastros e pendências, repetida se coincidir com a do timer do serviço (que usa o mesmo contexto).
+        /// </summary>
+        public static void Atualizar()
+        {
+            var servico = EndpointRetaguardaStatusReplicacaoService.Instance;
+            Aguardar(() =>
+            {
+                var anterior = servico.DataUltimaAtualizacao;
+                servico.Refresh();
+                return servico.DataUltimaAtualizacao != anterior;
+            }, 20);
+        }
+
         public static string ConnectionString
         {
             get { return SharedWindowsServicesUtilities.Utilitarios.GetSQLConnectionString(ServerService.ServiceConfig, "RetaguardaSQLServer"); }

@@ -139,20 +139,20 @@ namespace WindowsServiceServer.Tests
             var e = NovaEndpoint();
             Executar("INSERT INTO ERPM_DOWNLOAD (DATA_HORA, CONTEUDO, ENVIADO, GUID, ENDPOINT) VALUES (GETDATE(), '<x/>', 'N', NEWID(), @p0)", e.Numero);
             var servico = EndpointRetaguardaStatusReplicacaoService.Instance;
-            servico.Refresh();
+            Atualizar();
             var cadastro = servico.EndpointCadastradasRetaguarda[e.Numero];
             Assert.Equal(new object[] { e.ServerToken, e.LocalToken, true }, new object[] { cadastro.ServerToken, cadastro.LocalToken, cadastro.Ativa });
             Assert.Equal(1, servico.EndpointPendentesProcessamentoDownload[e.Numero].QuantidadePendente);
             Assert.Equal(0, servico.EndpointPendentesProcessamentoUpload[e.Numero].QuantidadePendente);
 
             Executar("UPDATE ENDPOINT SET ATIVO = 'N' WHERE ENDPOINT = @p0", e.Numero);
-            servico.Refresh();
+            Atualizar();
             Assert.False(servico.EndpointCadastradasRetaguarda[e.Numero].Ativa);
 
             Executar("DELETE FROM ERPM_DOWNLOAD WHERE ENDPOINT = @p0", e.Numero);
             Executar("DELETE FROM ENDPOINT_AUTENTICACAO_SYNC_TOKEN WHERE ENDPOINT = @p0", e.Numero);
             Executar("DELETE FROM ENDPOINT WHERE ENDPOINT = @p0", e.Numero);
-            servico.Refresh();
+            Atualizar();
             Assert.False(servico.EndpointCadastradasRetaguarda.ContainsKey(e.Numero));
             Assert.False(servico.EndpointPendentesProcessamentoDownload.ContainsKey(e.Numero));
             Assert.False(servico.EndpointPendentesProcessamentoUpload.ContainsKey(e.Numero));
