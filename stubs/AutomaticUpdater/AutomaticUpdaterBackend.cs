@@ -6,9 +6,9 @@ using System;
 
 namespace wyDay.Controls
 {
-    public enum UpdateType { Automatic, CheckAndDownload, OnlyCheck, DoNothing }
+    public enum UpdateType { Automatic }
 
-    public enum UpdateStepOn { Nothing, Checking, UpdateAvailable, DownloadingUpdate, ExtractingUpdate, UpdateDownloaded, UpdateReadyToInstall }
+    public enum UpdateStepOn { Nothing, UpdateReadyToInstall }
 
     public class FailArgs : EventArgs
     {

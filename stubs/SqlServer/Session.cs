@@ -154,7 +154,7 @@ sealed class Session
             return LoginFailed(w, 18452, "Login failed. The login is from an untrusted domain and cannot be used with Integrated authentication.");
         if (!string.Equals(user, cfg.User, StringComparison.OrdinalIgnoreCase) || password != cfg.Password)
             return LoginFailed(w, 18456, $"Login failed for user '{user}'.");
-        if (database.Length > 0 && !string.Equals(database, cfg.Database, StringComparison.OrdinalIgnoreCase) && !string.Equals(database, "master", StringComparison.OrdinalIgnoreCase))
+        if (database.Length > 0 && !string.Equals(database, cfg.Database, StringComparison.OrdinalIgnoreCase))
         {
             w.Error(4060, 1, 11, $"Cannot open database \"{database}\" requested by the login. The login failed.", ServerName);
             return LoginFailed(w, 18456, $"Login failed for user '{user}'.");

@@ -19,7 +19,7 @@ CREATE TABLE IF NOT EXISTS dbo.endpoint (
     CONSTRAINT pk_endpoint PRIMARY KEY (endpoint)
 );
 
--- Identity columns are numeric(18,0) as in SQL Server, fed by a sequence (so SCOPE_IDENTITY() is lastval()).
+-- Identity columns are numeric(18,0) as in SQL Server, fed by a sequence.
 CREATE SEQUENCE IF NOT EXISTS dbo.endpoint_autenticacao_sync_token_seq;
 CREATE TABLE IF NOT EXISTS dbo.endpoint_autenticacao_sync_token (
     endpoint_autenticacao_sync_token numeric(18,0) NOT NULL DEFAULT nextval('dbo.endpoint_autenticacao_sync_token_seq'),
