@@ -165,3 +165,11 @@ BEGIN
         registro_erro_processamento_upload = CASE WHEN p_erro IS NULL THEN NULL ELSE p_registro END
     WHERE endpoint = p_endpoint;
 END $$;
+
+-- SQL Server's OBJECT_ID and SYS.IDENTITY_COLUMNS, for the identity column lookup of Utilitarios.XmlToSQL: an identity
+-- column here is one fed by a sequence.
+CREATE SCHEMA IF NOT EXISTS sys;
+CREATE OR REPLACE FUNCTION dbo.object_id(nome text) RETURNS oid LANGUAGE sql STABLE AS $$ SELECT to_regclass(lower(nome))::oid $$;
+CREATE OR REPLACE VIEW sys.identity_columns AS
+    SELECT a.attname::text AS name, a.attrelid AS object_id FROM pg_attribute a
+    JOIN pg_attrdef d ON d.adrelid = a.attrelid AND d.adnum = a.attnum WHERE pg_get_expr(d.adbin, d.adrelid) LIKE 'nextval(%';

@@ -31,6 +31,8 @@ namespace WindowsServiceServer.Tests
             var e = NovaEndpoint();
             Atualizar();
             Upload(e,
+                "<Transacao Tabela=\"TESTE_REPLICACAO\" TipoComando=\"I\"><Chaves><KeyName>CODIGO</KeyName></Chaves></Transacao>",
+                "<Transacao Tabela=\"TESTE_REPLICACAO\" TipoComando=\"I\"><Chaves><KeyName>CODIGO</KeyName><KeyName>NOME</KeyName></Chaves><Linha><CODIGO>4</CODIGO><NOME>chave</NOME></Linha></Transacao>",
                 "<Transacao Tabela=\"TESTE_REPLICACAO\" TipoComando=\"I\"><Chaves><KeyName>CODIGO</KeyName></Chaves>" +
                 "<Linha><CODIGO>1</CODIGO><NOME>D'Ávila</NOME></Linha><Linha><CODIGO>3</CODIGO><NOME>novo</NOME></Linha></Transacao>",
                 "<Transacao Tabela=\"TESTE_REPLICACAO\" TipoComando=\"D\"><Chaves><KeyName>CODIGO</KeyName></Chaves><Linha><CODIGO>2</CODIGO></Linha></Transacao>");
@@ -38,7 +40,7 @@ namespace WindowsServiceServer.Tests
             Atualizar();
             Aguardar(() => Consultar("SELECT 1 FROM ERPM_UPLOAD WHERE ENDPOINT = @p0 AND IMPORTADO = 'N'", e.Numero).Count == 0, 30);
             var linhas = Consultar("SELECT CODIGO, NOME FROM TESTE_REPLICACAO ORDER BY CODIGO");
-            Assert.Equal(new[] { "1:D'Ávila", "3:novo" }, linhas.Select(l => l[0] + ":" + l[1]));
+            Assert.Equal(new[] { "1:D'Ávila", "3:novo", "4:chave" }, linhas.Select(l => l[0] + ":" + l[1]));
         }
 
         [Fact]

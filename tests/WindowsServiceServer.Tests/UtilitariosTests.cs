@@ -32,7 +32,7 @@ namespace WindowsServiceServer.Tests
             var r = Converter("D", "<Linha><CODIGO>1</CODIGO></Linha><Linha><CODIGO>2</CODIGO></Linha>");
             Assert.True(r.Item1);
             Assert.Equal("PRO]DUTO", r.Item4);
-            Assert.Equal(new[] { "DELETE [PRO]]DUTO]  WHERE 1 = 1  AND [CODIGO] = '1'\r\nSET @ROWCOUNT = @@ROWCOUNT", "DELETE [PRO]]DUTO]  WHERE 1 = 1  AND [CODIGO] = '2'\r\nSET @ROWCOUNT = @@ROWCOUNT" }, r.Item3);
+            Assert.Equal(new[] { "DELETE [PRO]]DUTO]  WHERE 1 = 1  AND [CODIGO] = N'1'\r\nSET @ROWCOUNT = @@ROWCOUNT", "DELETE [PRO]]DUTO]  WHERE 1 = 1  AND [CODIGO] = N'2'\r\nSET @ROWCOUNT = @@ROWCOUNT" }, r.Item3);
         }
 
         [Fact]
@@ -41,9 +41,14 @@ namespace WindowsServiceServer.Tests
             var r = Converter("I", "<Linha><CODIGO>O'1</CODIGO><NOME>D'Ávila</NOME><OBS xsi:nil=\"true\"/></Linha>");
             Assert.True(r.Item1);
             Assert.Equal(
-                "--DECLARE @ROWCOUNT INT -- DESCOMENTE ESSA LINHA PARA DEBUGAR\r\nUPDATE\r\n\t[PRO]]DUTO]\r\nSET\r\n\t[NOME] = N'D''Ávila',\r\n\t[OBS] = NULL\r\nWHERE 1 = 1  AND [CODIGO] = 'O''1'\r\n" +
+                "--DECLARE @ROWCOUNT INT -- DESCOMENTE ESSA LINHA PARA DEBUGAR\r\nUPDATE\r\n\t[PRO]]DUTO]\r\nSET\r\n\t[NOME] = N'D''Ávila',\r\n\t[OBS] = NULL\r\nWHERE 1 = 1  AND [CODIGO] = N'O''1'\r\n" +
                 "SET @ROWCOUNT = @@ROWCOUNT\r\nIF @ROWCOUNT = 0\r\nBEGIN\r\nINSERT INTO [PRO]]DUTO]\r\n(\r\n\t[CODIGO],\r\n\t[NOME],\r\n\t[OBS]\r\n)\r\nVALUES\r\n(\r\n\tN'O''1' /*[CODIGO]*/,\r\n\tN'D''Ávila' /*[NOME]*/,\r\n\tNULL /*[OBS]*/\r\n)\r\nSET @ROWCOUNT = @@ROWCOUNT\r\nEND",
                 Assert.Single(r.Item3));
+
+            // Linha só de chaves: não há SET, apenas a contagem da linha existente.
+            var soChaves = Converter("I", "<Linha><CODIGO>1</CODIGO></Linha>");
+            Assert.True(soChaves.Item1);
+            Assert.StartsWith("--DECLARE @ROWCOUNT INT -- DESCOMENTE ESSA LINHA PARA DEBUGAR\r\nSELECT 1 FROM [PRO]]DUTO]\r\nWHERE 1 = 1  AND [CODIGO] = N'1'\r\nSET @ROWCOUNT = @@ROWCOUNT\r\nIF @ROWCOUNT = 0", Assert.Single(soChaves.Item3));
         }
 
         [Fact]
@@ -62,6 +67,20 @@ namespace WindowsServiceServer.Tests
             manager.Remove(1, "b");
             Assert.Null(manager.ActiveConnections(1));
             Assert.Empty(manager.GetAllConnections());
+
+            // A última conexão sai enquanto outra da mesma endpoint entra (o Add espera pelo lock que o Remove usa).
+            manager.Add(2, primeiro, primeiro, "a");
+            var grupo = manager.ActiveConnections(2);
+            System.Threading.Thread entrada;
+            lock (grupo.Connections)
+            {
+                entrada = new System.Threading.Thread(() => manager.Add(2, primeiro, primeiro, "b"));
+                entrada.Start();
+                System.Threading.Thread.Sleep(300);
+                manager.Remove(2, "a");
+            }
+            entrada.Join();
+            Assert.Equal(new[] { "b" }, manager.ActiveConnections(2)?.Connections.Keys);
         }
     }
 }

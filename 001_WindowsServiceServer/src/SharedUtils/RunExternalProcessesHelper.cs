@@ -41,6 +41,7 @@ namespace SharedUtils
                 proc = Process.Start(procStartInfo);
                 proc.WaitForExit();
                 Resultado = proc.ExitCode;
+                proc.Dispose();
 
             }
             catch (Win32Exception)
@@ -73,7 +74,7 @@ namespace SharedUtils
                 if (RunAsAdm)
                     procStartInfo.Verb = "runas";
 
-                Process.Start(procStartInfo);
+                Process.Start(procStartInfo)?.Dispose();
 
             }
             catch (Win32Exception)

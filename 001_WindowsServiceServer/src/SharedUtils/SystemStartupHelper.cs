@@ -35,8 +35,8 @@ namespace SharedUtils
                 {
                     // Quotes are added so that a path with spaces is read as one command.
                     Registro.SetValue(AppName, "\"" + Path + "\"");
-                    Registro.Close();
                 }
+            Registro?.Close();
 
         }
 
@@ -60,8 +60,8 @@ namespace SharedUtils
                 if (Registro.GetValueNames().Where(k => k == AppName).Count() > 0)
                 {
                     Registro.DeleteValue(AppName);
-                    Registro.Close();
                 }
+            Registro?.Close();
 
         }
 

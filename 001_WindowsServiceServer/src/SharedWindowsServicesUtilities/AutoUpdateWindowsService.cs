@@ -85,6 +85,8 @@ namespace SharedWindowsServicesUtilities
 
 			this.stopForUpdate = stopForUpdate;
 
+			this.minutosDescansoEntreCheckUpdates = minutosDescansoEntreCheckUpdates;
+
 			//Inicializa objeto de Sistema Automático de Atualizações
 			AutoUpdate.Initialize();
 

@@ -28,11 +28,11 @@ namespace SharedWindowsServicesUtilities
 			//Se for WindowsAuthentication
 			if (WindowsAuthentication)
 			{
-				strConn = string.Format(@"Server={0};Database={1};Trusted_Connection=True;", InstanceName, Catalog);
+				strConn = new SqlConnectionStringBuilder { DataSource = InstanceName, InitialCatalog = Catalog, IntegratedSecurity = true }.ConnectionString;
 			}
 			else //modo de autenticação do SQL Server
 			{
-				strConn = string.Format(@"Server ={0};Database={1};User Id={2};Password={3};", InstanceName, Catalog, User, Password);
+				strConn = new SqlConnectionStringBuilder { DataSource = InstanceName, InitialCatalog = Catalog, UserID = User, Password = Password }.ConnectionString;
 			}
 
 			using (SqlConnection conn = new SqlConnection(strConn))
@@ -240,7 +240,7 @@ namespace SharedWindowsServicesUtilities
 									Sql_Where = Sql_Where + " AND " + QuoteIdentifier(Campo);
 									if (!ValorNulo)
 									{
-										Sql_Where = Sql_Where + " = '" + Valor + "'";
+										Sql_Where = Sql_Where + " = N'" + Valor + "'";
 									}
 									else
 									{
@@ -288,14 +288,16 @@ namespace SharedWindowsServicesUtilities
 								//retira as últimas vírgulas
 								Sql_Insert_Campos = Sql_Insert_Campos.Substring(0, (Sql_Insert_Campos.Length - 3));
 								Sql_Insert_Valores = Sql_Insert_Valores.Substring(0, (Sql_Insert_Valores.Length - 3));
-								Sql_Upadate_SetCampos = Sql_Upadate_SetCampos.Substring(0, (Sql_Upadate_SetCampos.Length - 3));
+								Sql_Upadate_SetCampos = Sql_Upadate_SetCampos.Substring(0, Math.Max(Sql_Upadate_SetCampos.Length - 3, 0));
 								
 								//coNodes_Linhas Comando Comum
 								Cmd_Comum = "--DECLARE @ROWCOUNT INT -- DESCOMENTE ESSA LINHA PARA DEBUGAR" + enter +
+											//linha só de chaves não tem o que atualizar: apenas conta se a linha existe
+											(Sql_Upadate_SetCampos == "" ? "SELECT 1 FROM " + QuoteIdentifier(NomeTabela) + enter :
 											"UPDATE" + enter +
 											"\t" + QuoteIdentifier(NomeTabela) + enter +
 											"SET" + enter +
-											"" + Sql_Upadate_SetCampos + enter +
+											"" + Sql_Upadate_SetCampos + enter) +
 											"WHERE 1 = 1 " + Sql_Where + enter;
 
 								//coNodes_Linhas comando para pegar Rowcount
@@ -379,8 +381,9 @@ namespace SharedWindowsServicesUtilities
 		/// Método para conversão de conjuntos de operações no formato XML em T-SQL
 		/// </summary>
 		/// <param name="Xml_Transacao">XML de operações</param> 
+		/// <param name="strConnection">ConnectionString para consultar o campo identity da tabela (sem ela, IDENTITY_INSERT não é emitido)</param>
 		/// <returns>Tupla com Resultado(True p/ sucesso, False para erro), mensagem(caso erro), Lista de Comandos T-SQL resultado e Nome da Tabela Manipulada</returns>
-		public static Tuple<bool, string, List<string>, string> XmlToSQL(System.Data.SqlTypes.SqlXml Xml_Transacao)
+		public static Tuple<bool, string, List<string>, string> XmlToSQL(System.Data.SqlTypes.SqlXml Xml_Transacao, string strConnection = null)
 		{
 			string message;
 			List<string> ListaComandosSQL = new List<string>();
@@ -445,6 +448,15 @@ namespace SharedWindowsServicesUtilities
 				return new Tuple<bool, string, List<string>, string>(false, message, ListaComandosSQL, NomeTabela);
 			}
 
+			if (strConnection != null)
+			{
+				using (SqlConnection conn = new SqlConnection(strConnection))
+				{
+					conn.Open();
+					NomeCampoIdentity = getNomeCampoIdentity(NomeTabela, conn);
+				}
+			}
+
 			foreach (XmlNode Linha in Nodes_Linhas)
 			{
 				//processa conteúdo da linha
@@ -497,7 +509,7 @@ namespace SharedWindowsServicesUtilities
 						Sql_Where = Sql_Where + " AND " + QuoteIdentifier(Campo);
 						if (!ValorNulo)
 						{
-							Sql_Where = Sql_Where + " = '" + Valor + "'";
+							Sql_Where = Sql_Where + " = N'" + Valor + "'";
 						}
 						else
 						{
@@ -546,14 +558,16 @@ namespace SharedWindowsServicesUtilities
 					//retira as últimas vírgulas
 					Sql_Insert_Campos = Sql_Insert_Campos.Substring(0, (Sql_Insert_Campos.Length - 3));
 					Sql_Insert_Valores = Sql_Insert_Valores.Substring(0, (Sql_Insert_Valores.Length - 3));
-					Sql_Upadate_SetCampos = Sql_Upadate_SetCampos.Substring(0, (Sql_Upadate_SetCampos.Length - 3));
+					Sql_Upadate_SetCampos = Sql_Upadate_SetCampos.Substring(0, Math.Max(Sql_Upadate_SetCampos.Length - 3, 0));
 
 					//coNodes_Linhas Comando Comum
 					Cmd_Comum = "--DECLARE @ROWCOUNT INT -- DESCOMENTE ESSA LINHA PARA DEBUGAR" + enter +
+								//linha só de chaves não tem o que atualizar: apenas conta se a linha existe
+								(Sql_Upadate_SetCampos == "" ? "SELECT 1 FROM " + QuoteIdentifier(NomeTabela) + enter :
 								"UPDATE" + enter +
 								"\t" + QuoteIdentifier(NomeTabela) + enter +
 								"SET" + enter +
-								"" + Sql_Upadate_SetCampos + enter +
+								"" + Sql_Upadate_SetCampos + enter) +
 								"WHERE 1 = 1 " + Sql_Where + enter;
 
 					//coNodes_Linhas comando para pegar Rowcount

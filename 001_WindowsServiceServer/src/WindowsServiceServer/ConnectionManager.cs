@@ -40,17 +40,27 @@ namespace WindowsServiceServer
         {
             var Item = new ClientConnectionResume() { Endpoint = Endpoint };
 
-            // GetOrAdd makes a single group per endpoint even when two Add calls race; the spare
-            // Item from the losing call is dropped.
-            ClientConnectionResume _Conexao = this.Endpoints.GetOrAdd(Endpoint, Item);
-
-            // Each group's Connections is a plain Dictionary, so every read and write of it has to
-            // take this lock.
-            lock (_Conexao.Connections)
+            while (true)
             {
-                // Adding the same ConnectionId twice keeps the first tokens.
-                if (!_Conexao.Connections.ContainsKey(ConnectionId))
-                    _Conexao.Connections.Add(ConnectionId, new ClientConnectionDetials() { ConnectionId = ConnectionId, LocalToken = LocalToken, ServerToken = ServerToken });
+                // GetOrAdd makes a single group per endpoint even when two Add calls race; the spare
+                // Item from the losing call is dropped.
+                ClientConnectionResume _Conexao = this.Endpoints.GetOrAdd(Endpoint, Item);
+
+                // Each group's Connections is a plain Dictionary, so every read and write of it has to
+                // take this lock.
+                lock (_Conexao.Connections)
+                {
+                    // Remove may have taken the group out of the map before this lock was taken; the
+                    // connection then goes into the group that is in the map now.
+                    ClientConnectionResume Atual;
+                    if (!this.Endpoints.TryGetValue(Endpoint, out Atual) || Atual != _Conexao)
+                        continue;
+
+                    // Adding the same ConnectionId twice keeps the first tokens.
+                    if (!_Conexao.Connections.ContainsKey(ConnectionId))
+                        _Conexao.Connections.Add(ConnectionId, new ClientConnectionDetials() { ConnectionId = ConnectionId, LocalToken = LocalToken, ServerToken = ServerToken });
+                    return;
+                }
             }
         }
 

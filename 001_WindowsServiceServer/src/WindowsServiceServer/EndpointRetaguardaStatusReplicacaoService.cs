@@ -62,16 +62,24 @@ namespace WindowsServiceServer
             Refresh();
         }
 
+        /// <summary>
+        /// True between Start and Stop; a Refresh that ends after Stop does not schedule another.
+        /// </summary>
+        private bool Iniciado;
+
         public void Start()
         {
-            // The context is created once and reused by every Refresh.
+            // The context is created by each Start and reused by every Refresh until Stop disposes it.
             velvatix = VELVATIXEntityModel.CreateContext();
+            Iniciado = true;
             timer.Start();
         }
 
         public void Stop()
         {
+            Iniciado = false;
             timer.Stop();
+            velvatix?.Dispose();
         }
 
 
@@ -207,13 +215,14 @@ namespace WindowsServiceServer
             }
             finally
             {
-                // The finally block always schedules the next run, even after an error, so a
-                // failure in the database does not stop the loop.
+                // The finally block schedules the next run while the service is started, even after
+                // an error, so a failure in the database does not stop the loop.
                 timer.Interval = 30 * 1000;
                 // Raised after failed passes as well, so subscribers need DataUltimaAtualizacao to
                 // tell whether new data came in.
                 OnRefreshed?.Invoke(this, null);
-                timer.Start();
+                if (Iniciado)
+                    timer.Start();
             }
              
 

@@ -2,6 +2,7 @@ using LogServiceLibrary;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Data.Entity;
 using System.Linq;
 using System.Timers;
 
@@ -57,10 +58,10 @@ namespace WindowsServiceServer
                  */
 
                 SynchSumarioLojas lojaStatusMonitoramento;
-                List<SynchSumarioLojas> res = velvatix.SynchSumarioLojas.ToList();
+                List<SynchSumarioLojas> res = velvatix.SynchSumarioLojas.AsNoTracking().ToList();
                 foreach (SynchSumarioLojas item in res)
                 {
-                    LojasStatusReplicacoes.GetOrAdd(Convert.ToInt32(item.Loja), item);
+                    LojasStatusReplicacoes[Convert.ToInt32(item.Loja)] = item;
                 }
 
                 /*

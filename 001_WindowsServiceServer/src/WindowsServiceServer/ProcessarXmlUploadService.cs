@@ -104,7 +104,7 @@ namespace WindowsServiceServer
             try
             {
                 int i;
-                VELVATIXEntityModel velvatix = VELVATIXEntityModel.CreateContext();
+                using (VELVATIXEntityModel velvatix = VELVATIXEntityModel.CreateContext())
 
                 /* 
                 loop de processamento de uploads.
@@ -123,7 +123,7 @@ namespace WindowsServiceServer
                         {
                             commandRegistro = Convert.ToInt64(rst.REGISTRO);
 
-                            var xmlSqlParseResult = Utilitarios.XmlToSQL(new SqlXml(new XmlTextReader(rst.CONTEUDO, XmlNodeType.Document, null) { XmlResolver = null }));
+                            var xmlSqlParseResult = Utilitarios.XmlToSQL(new SqlXml(new XmlTextReader(rst.CONTEUDO, XmlNodeType.Document, null) { XmlResolver = null }), SharedWindowsServicesUtilities.Utilitarios.GetSQLConnectionString(ServerService.ServiceConfig, "RetaguardaSQLServer"));
 
                             /*
                              A Verificação do conteúdo do arquivo é realizada a cada ciclo do processo.
@@ -138,7 +138,8 @@ namespace WindowsServiceServer
                                 var commands = xmlSqlParseResult.Item3;
                                 var tablename = xmlSqlParseResult.Item4;
 
-                                commit = false;
+                                //um XML sem linhas não tem o que aplicar e é dado como importado
+                                commit = true;
                                 i = 0;
                                 foreach (var item in commands)
                                 {
@@ -216,7 +217,8 @@ namespace WindowsServiceServer
             {
                 try
                 {
-                    VELVATIXEntityModel.CreateContext().USP_UPD_LOJAS_STATUS_REPLICACOES_ATUALIZAERRO_PROCESSAMENTO(Loja, RetornoXMLParse, commandRegistro);
+                    using (VELVATIXEntityModel velvatixStatus = VELVATIXEntityModel.CreateContext())
+                        velvatixStatus.USP_UPD_LOJAS_STATUS_REPLICACOES_ATUALIZAERRO_PROCESSAMENTO(Loja, RetornoXMLParse, commandRegistro);
                 }
                 catch { }
 

@@ -72,7 +72,7 @@ namespace WindowsServiceServer
                 {
                     // Writes the default config so the first start finds every key it reads.
                     XmlConfigHelperRetaguarda.SetConfigFileDefaultValues();
-                    var controller = new System.ServiceProcess.ServiceController(Program.ServiceName);
+                    using (var controller = new System.ServiceProcess.ServiceController(Program.ServiceName))
                     // Start failures are ignored so that a failed start does not fail the install
                     // itself.
                     try

@@ -64,7 +64,7 @@ namespace WindowsServiceServer
         {
             LogHelper.Log(LogHelper.LogTarget.Ambos, "Iniciando processo de encerramento do Serviço.", LogHelper.LogType.Trace);
 
-            EndWork();
+            EndWork().Wait();
 
             LogHelper.Log(LogHelper.LogTarget.Ambos, "Serviço " + ServiceName + " encerrado com Sucesso.", LogHelper.LogType.Trace);
             return true;
@@ -87,10 +87,10 @@ namespace WindowsServiceServer
         }
 
         /// <summary>
-        /// async void: Stop returns before the update service is terminated and the hosts are
-        /// disposed.
+        /// Stop waits for this task, so the update service is terminated and the hosts are disposed
+        /// before it reports success, and their errors reach Topshelf.
         /// </summary>
-        private async void EndWork()
+        private async System.Threading.Tasks.Task EndWork()
         {
             cancelSource.Cancel();
             await AutoUpdateWindowsService.Instance.TerminateAsync();

@@ -69,12 +69,12 @@ namespace WindowsServiceServer
         }
 
         /// <summary>
-        /// Throws NullReferenceException if Start never finished, since WebApphost stays null. Up
-        /// is not reset to false here.
+        /// Does nothing to the host if Start never finished, since WebApphost stays null.
         /// </summary>
         public void Stop()
         {
-            WebApphost.Dispose();
+            WebApphost?.Dispose();
+            Up = false;
         }
 
         private void UpWebApp()

@@ -51,6 +51,7 @@ namespace SharedUtils
                 // Blocks the calling thread until the child process exits.
                 processoDataMigrator.WaitForExit();
                 Resultado = processoDataMigrator.ExitCode;
+                processoDataMigrator.Dispose();
             }
             catch (System.ComponentModel.Win32Exception)
             {
@@ -90,8 +91,8 @@ namespace SharedUtils
                 {
                     startInfo.Verb = "runas";
                 }
-                // Returns as soon as the process has started.
-                Process.Start(startInfo);
+                // Returns as soon as the process has started; the handle is released at once.
+                Process.Start(startInfo)?.Dispose();
             }
             catch (System.ComponentModel.Win32Exception)
             {

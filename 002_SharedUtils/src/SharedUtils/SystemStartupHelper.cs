@@ -49,8 +49,8 @@ namespace SharedUtils
                 {
                     // The path is quoted so that spaces in it do not split the command at launch.
                     regKey.SetValue(AppName, $"\"{Path}\"");
-                    regKey.Close();
                 }
+                regKey.Close();
             }
 
         }
@@ -82,8 +82,8 @@ namespace SharedUtils
                     // Deletion happens only when the value exists, since DeleteValue throws for a
                     // missing name.
                     regKey.DeleteValue(AppName);
-                    regKey.Close();
                 }
+                regKey.Close();
             }
 
         }

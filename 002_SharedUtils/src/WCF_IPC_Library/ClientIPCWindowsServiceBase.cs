@@ -157,6 +157,10 @@ namespace WCF_IPC_Library
             // Sets Terminated before closing, so the Closed event raised below is ignored and no
             // reconnect is scheduled.
             base.Terminate();
+            // Disposing the timer cancels a scheduled reconnect, so no channel is opened after
+            // termination.
+            IPCReconnectTimer.Dispose();
+            _serviceController.Dispose();
             // Feche o Proxy de Conexão IPC
             if (pipeProxy != null)
             {
@@ -175,10 +179,12 @@ namespace WCF_IPC_Library
                     }
                     catch (Exception)
                     {
-                        //Ignora o erro pois na dúvida, já tentou fazer uma desconexão
+                        //Ignora o erro pois na dúvida, já tentou fazer uma desconexão; o canal é abortado
+                        ((System.ServiceModel.IClientChannel)PipeProxy).Abort();
                     }
                 }
             }
+            pipeFactory.Abort();
         }
 
         public Task InitializeAsync()
@@ -216,8 +222,8 @@ namespace WCF_IPC_Library
         /// </summary>
         private void CriaCanalComunicacaoServico()
         {
-            //Força para null o Factory
-            pipeFactory = null;
+            //Aborta o Factory anterior (o canal dele já foi abortado)
+            pipeFactory?.Abort();
 
             //buscando todos os eventos de pipeProxy.Open e Colocando na mão do Garbage Colector
             System.ServiceModel.IClientChannel procProxyChannel = (System.ServiceModel.IClientChannel)PipeProxy;
@@ -390,6 +396,10 @@ namespace WCF_IPC_Library
 
             // Aponta o estado do IPC para falha para o culsioso
             ((System.ServiceModel.IClientChannel)PipeProxy).Abort();
+
+            // After Terminate the channel is only aborted: no new channel and no reconnect.
+            if (Terminated)
+                return;
 
             // Abort above raises Closing and Closed on this channel, and the Closed handler stops
             // the timer. The timer is therefore restarted only at the end.

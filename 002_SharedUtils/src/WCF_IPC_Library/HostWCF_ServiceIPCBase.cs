@@ -45,7 +45,15 @@ namespace WCF_IPC_Library
         {
             ReconnectTimer.Stop();
 
-            StartWCF_IPCHost();
+            try
+            {
+                StartWCF_IPCHost();
+            }
+            catch (Exception ex)
+            {
+                // The timer would discard the exception, e.g. from building the host or its endpoint.
+                LogHelper.Log(LogServiceLibrary.LogHelper.LogTarget.LogBothEventLogAndFile, "Não foi possível criar Host IPC(" + nomeNamedPipe + ")." + Environment.NewLine + ex.Message, LogHelper.LogType.Error);
+            }
         }
 
         #region Host WCF IPC
@@ -94,6 +102,8 @@ namespace WCF_IPC_Library
 
                 hostIPC.Closing -= HostIPC_Closing;
                 hostIPC.Faulted -= HostIPC_Faulted;
+                // Releases the pipe address of a host that is still open, as after a second Initialize.
+                hostIPC.Abort();
                 hostIPC = null;
             }
 
@@ -151,6 +161,10 @@ namespace WCF_IPC_Library
             LogHelper.Log(LogServiceLibrary.LogHelper.LogTarget.LogBothEventLogAndFile, "Host IPC (" + nomeNamedPipe + ")parado devido a Falha (Faulted).", LogHelper.LogType.Error);
             // Aborts the faulted host so the pipe address is released before the rebuild.
             hostIPC.Abort();
+
+            // After Terminate the host is not rebuilt.
+            if (Terminated)
+                return;
 
             // Rebuild 5 seconds after the fault.
             ReconnectTimer.Interval = 5000;

@@ -57,14 +57,14 @@ namespace WindowsServiceServer.Captura
         /// </summary>
         public void Start()
         {
+            Context = GlobalHost.ConnectionManager.GetHubContext<SynchServerHub>();
+
             //Processa as pendências atuais
             EndpointRetaguardaStatusReplicacaoService_OnRefreshed(this, null);
 
             //Subscreve ao evento de atualização das informações de Pendencia de Processamento de XML Download
             EndpointRetaguardaStatusReplicacaoService.Instance.OnRefreshed -= EndpointRetaguardaStatusReplicacaoService_OnRefreshed;
             EndpointRetaguardaStatusReplicacaoService.Instance.OnRefreshed += EndpointRetaguardaStatusReplicacaoService_OnRefreshed;
-
-            Context = GlobalHost.ConnectionManager.GetHubContext<SynchServerHub>();
         }
 
         /// <summary>
@@ -136,7 +136,7 @@ namespace WindowsServiceServer.Captura
                 }
                 Tuple<bool, string, long> Resultado = await DownloadTodosXmlPendentes(Endpoint, EndpointConn.ConnectionId);
 
-                LogHelper.Log(LogHelper.LogTarget.EventLogAndConsole, "Fim do Processo de Envio de XML's de Download da Endpoint " + Endpoint + Environment.NewLine + "Sucesso:" + Resultado.Item1 + Environment.NewLine + "Msg:" + Resultado, LogHelper.LogType.Information);
+                LogHelper.Log(LogHelper.LogTarget.EventLogAndConsole, "Fim do Processo de Envio de XML's de Download da Endpoint " + Endpoint + Environment.NewLine + "Sucesso:" + Resultado.Item1 + Environment.NewLine + "Msg:" + Resultado.Item2, LogHelper.LogType.Information);
                 WindowsServiceServer.Util.Utilitarios.UpdateEndpointStatusReplicacoes(Endpoint, Resultado.Item1, Resultado.Item2, Resultado.Item3, "D");
 
             }
@@ -218,7 +218,7 @@ namespace WindowsServiceServer.Captura
                             var ResultadoExecucao = await SmartHub.SendToClientAndWaitResponse<Tuple<bool, string>>(Context, ConnectionId, "ReceiveOneXmlFromServer", timeoutsegundos, new Tuple<bool, string>(false, "TimeOut - A Endpoint não respondeu a Operação em tempo Hábil."), Endpoint, XML, timeoutsegundos);
 
                             Sucesso = ResultadoExecucao.Item1;
-                            Msg = "Erro ao Transmitir XML de Download para o Serviço da Endpoint" + Environment.NewLine + ResultadoExecucao.Item2;
+                            Msg = Sucesso ? ResultadoExecucao.Item2 : "Erro ao Transmitir XML de Download para o Serviço da Endpoint" + Environment.NewLine + ResultadoExecucao.Item2;
                         }
                         catch (Exception ex)
                         {
@@ -233,6 +233,10 @@ namespace WindowsServiceServer.Captura
                         {
                             Transacao.Commit();
                             //Fim do envio do Arquivo para Endpoint Destino
+                        }
+                        else
+                        {
+                            LinhaErro = Convert.ToInt64(XmlDownload.REGISTRO);
                         }
 
                     }

@@ -116,7 +116,7 @@ namespace WindowsServiceServer.Captura
             {
                 LogHelper.Log(LogHelper.LogTarget.EventLogAndConsole, "Inicio Processamento de XML de Upload da Endpoint " + EndpointContext, LogHelper.LogType.Information);
 
-                VELVATIXEntityModel Contetxo = VELVATIXEntityModel.CreateContext();
+                using (VELVATIXEntityModel Contetxo = VELVATIXEntityModel.CreateContext())
 
                 //Loop de processamento de XML´s
                 do
@@ -134,14 +134,15 @@ namespace WindowsServiceServer.Captura
                             {
                                 RegistroErro = Convert.ToInt64(XmlUpload.REGISTRO);
                                 //Converte o XML em comandos T-SQL para a tabela destino.
-                                Tuple<bool, string, List<string>, string> ResultadoTransfXML = Utilitarios.XmlToSQL(new System.Data.SqlTypes.SqlXml(new XmlTextReader(XmlUpload.CONTEUDO, XmlNodeType.Document, null) { XmlResolver = null }));
+                                Tuple<bool, string, List<string>, string> ResultadoTransfXML = Utilitarios.XmlToSQL(new System.Data.SqlTypes.SqlXml(new XmlTextReader(XmlUpload.CONTEUDO, XmlNodeType.Document, null) { XmlResolver = null }), Utilitarios.GetSQLConnectionString(ServerService.ServiceConfig, "RetaguardaSQLServer"));
                                 if (!ResultadoTransfXML.Item1)
                                 {
                                     Erro = ResultadoTransfXML.Item2;
                                     break;
                                 }
 
-                                bool resultadoexecucao = false;
+                                //um XML sem linhas não tem o que aplicar e é dado como importado
+                                bool resultadoexecucao = true;
                                 int linha = 0;
                                 foreach (string comando in ResultadoTransfXML.Item3)
                                 {
@@ -154,7 +155,7 @@ namespace WindowsServiceServer.Captura
                                         Contetxo.Database.ExecuteSqlCommand(comando, P1);
                                         if (Convert.ToInt32(P1.Value) > 1)
                                         {
-                                            Erro = "Ao processar a " + linha + "ª linha contida no XML, a operação T-SQL de atualização afetou mais de um registro ("+ P1.ToString() + " registros afetados) da tabela [" + ResultadoTransfXML.Item4 + "] onde o permitido é apenas um, isso ocorre devido a inconsistência na configuração da chave primaria das tabelas envolvidas na replicação, operação cancelada.";
+                                            Erro = "Ao processar a " + linha + "ª linha contida no XML, a operação T-SQL de atualização afetou mais de um registro ("+ P1.Value + " registros afetados) da tabela [" + ResultadoTransfXML.Item4 + "] onde o permitido é apenas um, isso ocorre devido a inconsistência na configuração da chave primaria das tabelas envolvidas na replicação, operação cancelada.";
                                             resultadoexecucao = false;
                                             break;
                                             
@@ -207,7 +208,8 @@ namespace WindowsServiceServer.Captura
                 
                 try
                 {
-                    VELVATIXEntityModel.CreateContext().USP_UPD_ENDPOINT_STATUS_REPLICACOES_ATUALIZAERRO_PROCESSAMENTO(_Endpoint, Erro, RegistroErro);
+                    using (VELVATIXEntityModel ContextoStatus = VELVATIXEntityModel.CreateContext())
+                        ContextoStatus.USP_UPD_ENDPOINT_STATUS_REPLICACOES_ATUALIZAERRO_PROCESSAMENTO(_Endpoint, Erro, RegistroErro);
                 }
                 catch (Exception ex)
                 {

@@ -118,7 +118,7 @@ namespace WindowsServiceServer.Captura
 
                 //processar todos os XML's
                 var Resultado = await UploadTodosXmlPendentes(Endpoint, EndpointConnection.ConnectionId);
-                LogHelper.Log(LogTarget.File, "Fim do Processo de Recebimento de XML's de Upload da Endpoint " + Endpoint.ToString() + Environment.NewLine + "Sucesso:" + Resultado.Item1.ToString() + Environment.NewLine + "Msg:" + Resultado.ToString(), LogType.Trace);
+                LogHelper.Log(LogTarget.File, "Fim do Processo de Recebimento de XML's de Upload da Endpoint " + Endpoint.ToString() + Environment.NewLine + "Sucesso:" + Resultado.Item1.ToString() + Environment.NewLine + "Msg:" + Resultado.Item2, LogType.Trace);
                 //registrar o timestemp do último upload (Também registra o status do último upload)
                 Utilitarios.UpdateEndpointStatusReplicacoes(Endpoint, Resultado.Item1, Resultado.Item2, Resultado.Item3, "U");
             }

@@ -31,9 +31,9 @@ namespace WindowsServiceServer.Hubs
             IClientProxy proxy = context.Clients.Client(ConnectionId);
             Array.Resize(ref parameters, parameters.Length + 1);
             parameters[parameters.Length - 1] = _identificador;
-            await proxy.Invoke(Method, parameters);
             try
             {
+                await proxy.Invoke(Method, parameters);
                 int TimeOut = SecondsWaitFromResponse * 1000;
                 var task = tcs.Task;
                 if (task == await Task.WhenAny(task, Task.Delay(TimeOut)))
