@@ -19,10 +19,10 @@ namespace SharedWindowsServicesUtilities
 		/// <param name="Password">Senha de Usuário SQL Server</param>
 		/// <param name="Catalog">Base de dados</param>
 		/// <returns></returns>
-		public static Tuple<bool, string> TeataConexaoSQLServer(string InstanceName, bool WindowsAuthentication, string User, string Password, string Catalog)
+		public static Tuple<bool, string> TestaConexaoSQLServer(string InstanceName, bool WindowsAuthentication, string User, string Password, string Catalog)
 		{
 			bool retorno = false; //se OK ou não
-			string d = ""; //Mensagem de erro (se ouver)
+			string mensagem = ""; //Mensagem de erro (se houver)
 
 			string strConn;
 			//Se for WindowsAuthentication
@@ -46,11 +46,11 @@ namespace SharedWindowsServicesUtilities
 				{
 					//Conexão Falhou
 					retorno = false;
-					d = ex.Message;
+					mensagem = ex.Message;
 				}
 			}
 
-			return new Tuple<bool, string>(retorno, d);
+			return new Tuple<bool, string>(retorno, mensagem);
 		}
 		/// <summary>
 		/// Retorna SqlConnection de acordo com uma seção da configuração do Serviço
@@ -134,7 +134,7 @@ namespace SharedWindowsServicesUtilities
 			string Sql_Where = "";
 			string Sql_Insert_Campos = "";
 			string Sql_Insert_Valores = "";
-			string Sql_Upadate_SetCampos = "";
+			string Sql_Update_SetCampos = "";
 
 			//Captura nome da tabela
 			string NomeTabela = txml.SelectSingleNode("//Transacao/@Tabela").Value;
@@ -248,14 +248,14 @@ namespace SharedWindowsServicesUtilities
 									}
 								}
 
-								//monta conteúdo para Insert coNodes_Linhas
+								//monta conteúdo para Insert
 								Sql_Insert_Campos = Sql_Insert_Campos + "\t" + QuoteIdentifier(Campo) + "," + enter;
 								if (!ValorNulo)
 								{
 									//Se a coluna não for chave, guarda valor do SET
 									if (!IsChaveData)
 									{
-										Sql_Upadate_SetCampos = Sql_Upadate_SetCampos + "\t" + QuoteIdentifier(Campo) + " = N'" + Valor + "'," + enter;
+										Sql_Update_SetCampos = Sql_Update_SetCampos + "\t" + QuoteIdentifier(Campo) + " = N'" + Valor + "'," + enter;
 									}
 									Sql_Insert_Valores = Sql_Insert_Valores + "\tN'" + Valor + "' /*[" + Campo + "]*/," + enter;
 								}
@@ -264,7 +264,7 @@ namespace SharedWindowsServicesUtilities
 									//Se a coluna não for chave, guarda valor do SET
 									if (!IsChaveData)
 									{
-										Sql_Upadate_SetCampos = Sql_Upadate_SetCampos + "\t" + QuoteIdentifier(Campo) + " = NULL," + enter;
+										Sql_Update_SetCampos = Sql_Update_SetCampos + "\t" + QuoteIdentifier(Campo) + " = NULL," + enter;
 									}
 									Sql_Insert_Valores = Sql_Insert_Valores + "\tNULL /*[" + Campo + "]*/," + enter;
 								}
@@ -276,7 +276,7 @@ namespace SharedWindowsServicesUtilities
 								throw new ArgumentException("A Definição de Chaves Primarias do XML contem " + QtdCampos_Chave.ToString() + " campos, porém a " + QtdLinhas.ToString() + "ª linha da Transação recebida possui apenas " + QtdCampos_Chave_TX.ToString() + " desses campos em seu conteudo, operação cancelada.");
 							}
 
-							//Monta operação passando os parâmetros coNodes_Linhastruídos
+							//Monta operação passando os parâmetros construídos
 							if (TipoTransacao == "D")
 							{
 								Cmd_SQL_Delete = "DELETE " + QuoteIdentifier(NomeTabela) + "  WHERE 1 = 1 " + Sql_Where + enter +
@@ -288,22 +288,22 @@ namespace SharedWindowsServicesUtilities
 								//retira as últimas vírgulas
 								Sql_Insert_Campos = Sql_Insert_Campos.Substring(0, (Sql_Insert_Campos.Length - 3));
 								Sql_Insert_Valores = Sql_Insert_Valores.Substring(0, (Sql_Insert_Valores.Length - 3));
-								Sql_Upadate_SetCampos = Sql_Upadate_SetCampos.Substring(0, Math.Max(Sql_Upadate_SetCampos.Length - 3, 0));
+								Sql_Update_SetCampos = Sql_Update_SetCampos.Substring(0, Math.Max(Sql_Update_SetCampos.Length - 3, 0));
 								
-								//coNodes_Linhas Comando Comum
+								//constrói Comando Comum
 								Cmd_Comum = "--DECLARE @ROWCOUNT INT -- DESCOMENTE ESSA LINHA PARA DEBUGAR" + enter +
 											//linha só de chaves não tem o que atualizar: apenas conta se a linha existe
-											(Sql_Upadate_SetCampos == "" ? "SELECT 1 FROM " + QuoteIdentifier(NomeTabela) + enter :
+											(Sql_Update_SetCampos == "" ? "SELECT 1 FROM " + QuoteIdentifier(NomeTabela) + enter :
 											"UPDATE" + enter +
 											"\t" + QuoteIdentifier(NomeTabela) + enter +
 											"SET" + enter +
-											"" + Sql_Upadate_SetCampos + enter) +
+											"" + Sql_Update_SetCampos + enter) +
 											"WHERE 1 = 1 " + Sql_Where + enter;
 
-								//coNodes_Linhas comando para pegar Rowcount
+								//constrói comando para pegar Rowcount
 								Cmd_SQL_Update = "SET @ROWCOUNT = @@ROWCOUNT" + enter;
 
-								//coNodes_Linhas comando insert caso o update não afete nenhuma linha
+								//constrói comando insert caso o update não afete nenhuma linha
 								Cmd_SQL_Insert = "INSERT INTO " + QuoteIdentifier(NomeTabela) + enter +
 												 "(" + enter +
 												 "" + Sql_Insert_Campos + enter +
@@ -322,13 +322,13 @@ namespace SharedWindowsServicesUtilities
 													 "SET IDENTITY_INSERT " + QuoteIdentifier(NomeTabela) + " OFF";
 								}
 
-								//coNodes_Linhas comando IF 
+								//constrói comando IF 
 								Cmd_SQL_Insert = "IF @ROWCOUNT = 0" + enter +
 												 "BEGIN" + enter +
 												 "" + Cmd_SQL_Insert + enter +
 												 "END";
 
-								//juntando coNodes_Linhatar tudo
+								//juntando tudo
 								Cmd_SQL = Cmd_Comum + Cmd_SQL_Update + Cmd_SQL_Insert;
 							}
 
@@ -366,7 +366,7 @@ namespace SharedWindowsServicesUtilities
 							Sql_Where = "";
 							Sql_Insert_Campos = "";
 							Sql_Insert_Valores = "";
-							Sql_Upadate_SetCampos = "";
+							Sql_Update_SetCampos = "";
 
 							QtdLinhas += 1;
 						}
@@ -405,7 +405,7 @@ namespace SharedWindowsServicesUtilities
 			string Sql_Where = "";
 			string Sql_Insert_Campos = "";
 			string Sql_Insert_Valores = "";
-			string Sql_Upadate_SetCampos = "";
+			string Sql_Update_SetCampos = "";
 
 			//Captura nome da tabela
 			string NomeTabela = txml.SelectSingleNode("//Transacao/@Tabela").Value;
@@ -517,14 +517,14 @@ namespace SharedWindowsServicesUtilities
 						}
 					}
 
-					//monta conteúdo para Insert coNodes_Linhas
+					//monta conteúdo para Insert
 					Sql_Insert_Campos = Sql_Insert_Campos + "\t" + QuoteIdentifier(Campo) + "," + enter;
 					if (!ValorNulo)
 					{
 						//Se a coluna não for chave, guarda valor do SET
 						if (!IsChaveData)
 						{
-							Sql_Upadate_SetCampos = Sql_Upadate_SetCampos + "\t" + QuoteIdentifier(Campo) + " = N'" + Valor + "'," + enter;
+							Sql_Update_SetCampos = Sql_Update_SetCampos + "\t" + QuoteIdentifier(Campo) + " = N'" + Valor + "'," + enter;
 						}
 						Sql_Insert_Valores = Sql_Insert_Valores + "\tN'" + Valor + "' /*[" + Campo + "]*/," + enter;
 					}
@@ -533,7 +533,7 @@ namespace SharedWindowsServicesUtilities
 						//Se a coluna não for chave, guarda valor do SET
 						if (!IsChaveData)
 						{
-							Sql_Upadate_SetCampos = Sql_Upadate_SetCampos + "\t" + QuoteIdentifier(Campo) + " = NULL," + enter;
+							Sql_Update_SetCampos = Sql_Update_SetCampos + "\t" + QuoteIdentifier(Campo) + " = NULL," + enter;
 						}
 						Sql_Insert_Valores = Sql_Insert_Valores + "\tNULL /*[" + Campo + "]*/," + enter;
 					}
@@ -546,7 +546,7 @@ namespace SharedWindowsServicesUtilities
 					return new Tuple<bool, string, List<string>, string>(false, message, ListaComandosSQL, NomeTabela);
 				}
 
-				//Monta operação passando os parâmetros coNodes_Linhastruídos
+				//Monta operação passando os parâmetros construídos
 				if (TipoTransacao == "D")
 				{
 					Cmd_SQL_Delete = "DELETE " + QuoteIdentifier(NomeTabela) + "  WHERE 1 = 1 " + Sql_Where + enter +
@@ -558,22 +558,22 @@ namespace SharedWindowsServicesUtilities
 					//retira as últimas vírgulas
 					Sql_Insert_Campos = Sql_Insert_Campos.Substring(0, (Sql_Insert_Campos.Length - 3));
 					Sql_Insert_Valores = Sql_Insert_Valores.Substring(0, (Sql_Insert_Valores.Length - 3));
-					Sql_Upadate_SetCampos = Sql_Upadate_SetCampos.Substring(0, Math.Max(Sql_Upadate_SetCampos.Length - 3, 0));
+					Sql_Update_SetCampos = Sql_Update_SetCampos.Substring(0, Math.Max(Sql_Update_SetCampos.Length - 3, 0));
 
-					//coNodes_Linhas Comando Comum
+					//constrói Comando Comum
 					Cmd_Comum = "--DECLARE @ROWCOUNT INT -- DESCOMENTE ESSA LINHA PARA DEBUGAR" + enter +
 								//linha só de chaves não tem o que atualizar: apenas conta se a linha existe
-								(Sql_Upadate_SetCampos == "" ? "SELECT 1 FROM " + QuoteIdentifier(NomeTabela) + enter :
+								(Sql_Update_SetCampos == "" ? "SELECT 1 FROM " + QuoteIdentifier(NomeTabela) + enter :
 								"UPDATE" + enter +
 								"\t" + QuoteIdentifier(NomeTabela) + enter +
 								"SET" + enter +
-								"" + Sql_Upadate_SetCampos + enter) +
+								"" + Sql_Update_SetCampos + enter) +
 								"WHERE 1 = 1 " + Sql_Where + enter;
 
-					//coNodes_Linhas comando para pegar Rowcount
+					//constrói comando para pegar Rowcount
 					Cmd_SQL_Update = "SET @ROWCOUNT = @@ROWCOUNT" + enter;
 
-					//coNodes_Linhas comando insert caso o update não afete nenhuma linha
+					//constrói comando insert caso o update não afete nenhuma linha
 					Cmd_SQL_Insert = "INSERT INTO " + QuoteIdentifier(NomeTabela) + enter +
 									 "(" + enter +
 									 "" + Sql_Insert_Campos + enter +
@@ -592,13 +592,13 @@ namespace SharedWindowsServicesUtilities
 										 "SET IDENTITY_INSERT " + QuoteIdentifier(NomeTabela) + " OFF";
 					}
 
-					//coNodes_Linhas comando IF 
+					//constrói comando IF 
 					Cmd_SQL_Insert = "IF @ROWCOUNT = 0" + enter +
 									 "BEGIN" + enter +
 									 "" + Cmd_SQL_Insert + enter +
 									 "END";
 
-					//juntando coNodes_Linhatar tudo
+					//juntando tudo
 					Cmd_SQL = Cmd_Comum + Cmd_SQL_Update + Cmd_SQL_Insert;
 				}
 
@@ -609,7 +609,7 @@ namespace SharedWindowsServicesUtilities
 				Sql_Where = "";
 				Sql_Insert_Campos = "";
 				Sql_Insert_Valores = "";
-				Sql_Upadate_SetCampos = "";
+				Sql_Update_SetCampos = "";
 
 				QtdLinhas += 1;
 			}
@@ -637,7 +637,7 @@ namespace SharedWindowsServicesUtilities
 
 			cmd.Connection = _conn;
 			cmd.CommandText = querySQL;
-			cmd.Parameters.AddWithValue("@NomeTabela", (object)_nmTabela ?? "");
+			cmd.Parameters.AddWithValue("@NomeTabela", _nmTabela ?? "");
 			rs = cmd.ExecuteReader();
 
 			if (rs.Read())

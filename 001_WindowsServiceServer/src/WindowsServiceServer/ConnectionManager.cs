@@ -58,7 +58,7 @@ namespace WindowsServiceServer
 
                     // Adding the same ConnectionId twice keeps the first tokens.
                     if (!_Conexao.Connections.ContainsKey(ConnectionId))
-                        _Conexao.Connections.Add(ConnectionId, new ClientConnectionDetials() { ConnectionId = ConnectionId, LocalToken = LocalToken, ServerToken = ServerToken });
+                        _Conexao.Connections.Add(ConnectionId, new ClientConnectionDetails() { ConnectionId = ConnectionId, LocalToken = LocalToken, ServerToken = ServerToken });
                     return;
                 }
             }
@@ -92,15 +92,15 @@ namespace WindowsServiceServer
         public class ClientConnectionResume
         {
             public int Endpoint { get; set; }
-            public Dictionary<string, ClientConnectionDetials> Connections { get; set; }
+            public Dictionary<string, ClientConnectionDetails> Connections { get; set; }
 
             public ClientConnectionResume()
             {
-                Connections = new Dictionary<string, ClientConnectionDetials>();
+                Connections = new Dictionary<string, ClientConnectionDetails>();
             }
         }
 
-        public class ClientConnectionDetials
+        public class ClientConnectionDetails
         {
             public string ConnectionId { get; set; }
             public Guid LocalToken { get; set; }

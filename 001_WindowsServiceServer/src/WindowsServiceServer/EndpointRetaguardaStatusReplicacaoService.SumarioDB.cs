@@ -10,9 +10,9 @@ namespace WindowsServiceServer
         /// Uma linha por Endpoint cadastrada: tokens do token utilizado, quantidades de XML's pendentes de
         /// Upload e Download e a hora da consulta na base de dados.
         /// </summary>
-        private List<EndpointumarioDB> GetSumarioEndpointDB()
+        private List<EndpointSumarioDB> GetSumarioEndpointDB()
         {
-            return velvatix.Database.SqlQuery<EndpointumarioDB>(
+            return velvatix.Database.SqlQuery<EndpointSumarioDB>(
                 "SELECT A.ENDPOINT AS Endpoint, T.TOKEN AS ServerToken, T.IDENTIFICADOR_ENDPOINT AS LocalToken, " +
                 "(SELECT COUNT(*) FROM ERPM_UPLOAD U WHERE U.ENDPOINT = A.ENDPOINT AND U.IMPORTADO = @Pendente) AS QtdeUploadPendente, " +
                 "(SELECT COUNT(*) FROM ERPM_DOWNLOAD D WHERE D.ENDPOINT = A.ENDPOINT AND D.ENVIADO = @Pendente) AS QtdeDownloadPendente, " +

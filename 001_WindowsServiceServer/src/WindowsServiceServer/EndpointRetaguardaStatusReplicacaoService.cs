@@ -106,7 +106,7 @@ namespace WindowsServiceServer
                         Endpoint = Endpoint,
                         LocalToken =  LocalToken,
                         ServerToken = ServerToken,
-                        Ativa = EndpointDB.Ativa == "S" ? true : false,
+                        Ativa = EndpointDB.Ativa == "S",
                         DataUltimaConsulta = EndpointDB.DataConsulta
                     };
 
@@ -184,7 +184,7 @@ namespace WindowsServiceServer
                     {
                         // This is a linear scan for each cached entry: n entries in the cache and
                         // m rows give n×m comparisons.
-                        if (EndpointsDB.Where(l => l.Endpoint == (decimal)EndpointCadastrada.Key).FirstOrDefault() == null)
+                        if (EndpointsDB.Where(l => l.Endpoint == EndpointCadastrada.Key).FirstOrDefault() == null)
                             EndpointCadastradasRetaguarda.Remove(EndpointCadastrada.Key);
                     }
 
@@ -193,14 +193,14 @@ namespace WindowsServiceServer
                 lock (EndpointPendentesProcessamentoDownload)
                     foreach (var EndpointDownload in EndpointPendentesProcessamentoDownload.ToList())
                     {
-                        if (EndpointsDB.Where(l => l.Endpoint == (decimal)EndpointDownload.Key).FirstOrDefault() == null)
+                        if (EndpointsDB.Where(l => l.Endpoint == EndpointDownload.Key).FirstOrDefault() == null)
                             EndpointPendentesProcessamentoDownload.Remove(EndpointDownload.Key);
                     }
 
                 lock (EndpointPendentesProcessamentoUpload)
                     foreach (var EndpointUpload in EndpointPendentesProcessamentoUpload.ToList())
                     {
-                        if (EndpointsDB.Where(l => l.Endpoint == (decimal)EndpointUpload.Key).FirstOrDefault() == null)
+                        if (EndpointsDB.Where(l => l.Endpoint == EndpointUpload.Key).FirstOrDefault() == null)
                             EndpointPendentesProcessamentoUpload.Remove(EndpointUpload.Key);
                     }
 
@@ -248,7 +248,7 @@ namespace WindowsServiceServer
             public DateTimeOffset DataUltimaConsulta { get; set; }
         }
 
-        public class EndpointumarioDB
+        public class EndpointSumarioDB
         {
             public decimal Endpoint { get; set; }
 

@@ -56,7 +56,7 @@ namespace WindowsServiceServer
             }
             // Not awaited (async void): Start returns true before the hub or workers are up, and
             // their exceptions do not reach Topshelf.
-            InitiWork();
+            InitWork();
             return true;
         }
 
@@ -74,7 +74,7 @@ namespace WindowsServiceServer
         /// Order matters: the IPC host starts first so the config window sees hub state changes;
         /// the hub needs ServiceConfig already loaded.
         /// </summary>
-        private async void InitiWork()
+        private async void InitWork()
         {
             WindowsServiceServerRetaguardaHostIPC.Instance.StartHost();
             // The callback passed here stops the host when an update asks for a stop.

@@ -36,7 +36,7 @@ namespace WindowsServiceServer
         /// </summary>
         void WebAppHostHubSignalR_OnUpChanged(bool obj)
         {
-            this.InvokeInAllClients(x => x.HubStateChanged(ConvertBollToHubState(obj)));
+            this.InvokeInAllClients(x => x.HubStateChanged(ConvertBoolToHubState(obj)));
         }
 
         #region IServiceRetaguardaIPC Members
@@ -51,7 +51,7 @@ namespace WindowsServiceServer
 
         public HubState GetCurrentHubState()
         {
-            return ConvertBollToHubState(WebAppHostHubSignalR.Instance.Up);
+            return ConvertBoolToHubState(WebAppHostHubSignalR.Instance.Up);
         }
 
         public void RestartWindowsService()
@@ -79,7 +79,7 @@ namespace WindowsServiceServer
         /// </summary>
         public Tuple<bool, string> TestDataBaseConnection(string InstanceName, bool WindowsAuthentication, string User, string Password, string Catalog)
         {
-            return Utilitarios.TeataConexaoSQLServer(InstanceName, WindowsAuthentication, User, Password, Catalog);
+            return Utilitarios.TestaConexaoSQLServer(InstanceName, WindowsAuthentication, User, Password, Catalog);
         }
 
         #endregion
@@ -92,9 +92,9 @@ namespace WindowsServiceServer
             return WebAppHostHubSignalR.Instance.PortHub;
         }
 
-        private static HubState ConvertBollToHubState(bool Up)
+        private static HubState ConvertBoolToHubState(bool Up)
         {
-            return Up == true ? HubState.Online : HubState.Offline;
+            return Up ? HubState.Online : HubState.Offline;
         }
     }
 }

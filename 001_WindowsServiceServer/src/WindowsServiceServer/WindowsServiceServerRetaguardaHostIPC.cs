@@ -28,7 +28,7 @@ namespace WindowsServiceServer
         internal void StartHost()
         {
             // Calls the base method directly, avoiding the throwing "new" overload below.
-            base.InitializeAsync(new ServiceRetaguardaIPC_Implementation(), "SelnerelSyncWCFServiceRetaguardaIPC");
+            base.InitializeAsync(new ServiceRetaguardaIPC_Implementation(), ConstantesIPC.NomeNamedPipe);
         }
 
         internal void Stop()

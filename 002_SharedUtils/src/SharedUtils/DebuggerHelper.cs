@@ -14,7 +14,7 @@ namespace SharedUtils
         {
             // Every call is removed from callers unless DEBUG is defined. Example: 1.5 seconds
             // sleeps 1500 ms.
-            Thread.Sleep(Convert.ToInt32(seconds * new decimal(1000)));
+            Thread.Sleep(Convert.ToInt32(seconds * 1000));
         }
 
         [Conditional("DEBUG")]

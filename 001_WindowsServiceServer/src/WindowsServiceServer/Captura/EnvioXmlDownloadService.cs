@@ -128,7 +128,7 @@ namespace WindowsServiceServer.Captura
                     return;
                 }
 
-                ConnectionManager.ClientConnectionDetials EndpointConn = EndpointConnection.Connections.Values.FirstOrDefault();
+                ConnectionManager.ClientConnectionDetails EndpointConn = EndpointConnection.Connections.Values.FirstOrDefault();
                 if (EndpointConn == null)
                 {
                     LogHelper.Log(LogHelper.LogTarget.EventLogAndConsole, "Erro no Envio de XML's de Download da Endpoint " + Endpoint + Environment.NewLine + "Endpoint não Possui Conexão Ativa.", LogHelper.LogType.Error);
@@ -161,18 +161,18 @@ namespace WindowsServiceServer.Captura
             string XML = "";
             _Endpoint = Convert.ToDecimal(Endpoint);
             int timeoutsegundos = 9;
-            using (VELVATIXEntityModel Contetxo = VELVATIXEntityModel.CreateContext())
+            using (VELVATIXEntityModel Contexto = VELVATIXEntityModel.CreateContext())
             {
                 //Loop principal de Envio
                 while (true)
                 {
-                    using (var Transacao = Contetxo.Database.BeginTransaction())
+                    using (var Transacao = Contexto.Database.BeginTransaction())
                     {
                         //Carrega a linha mais antiga da tabela de envio que ainda não tenha sido enviado
                         ERPM_DOWNLOAD XmlDownload;
                         try
                         {
-                            XmlDownload = Contetxo.ERPM_DOWNLOAD.Where((ed) => ed.ENVIADO == "N" && ed.ENDPOINT == _Endpoint).OrderBy((ed) => ed.REGISTRO).FirstOrDefault();
+                            XmlDownload = Contexto.ERPM_DOWNLOAD.Where((ed) => ed.ENVIADO == "N" && ed.ENDPOINT == _Endpoint).OrderBy((ed) => ed.REGISTRO).FirstOrDefault();
                         }
                         catch (Exception ex)
                         {
@@ -193,7 +193,7 @@ namespace WindowsServiceServer.Captura
                         XmlDownload.ENVIADO = "S";
                         try
                         {
-                            Contetxo.SaveChanges();
+                            Contexto.SaveChanges();
                         }
                         catch (DbUpdateException dbex)
                         {

@@ -116,18 +116,18 @@ namespace WindowsServiceServer.Captura
             {
                 LogHelper.Log(LogHelper.LogTarget.EventLogAndConsole, "Inicio Processamento de XML de Upload da Endpoint " + EndpointContext, LogHelper.LogType.Information);
 
-                using (VELVATIXEntityModel Contetxo = VELVATIXEntityModel.CreateContext())
+                using (VELVATIXEntityModel Contexto = VELVATIXEntityModel.CreateContext())
 
                 //Loop de processamento de XML´s
                 do
                 {
-                    using (var Transacao = Contetxo.Database.BeginTransaction(IsolationLevel.RepeatableRead))
+                    using (var Transacao = Contexto.Database.BeginTransaction(IsolationLevel.RepeatableRead))
                     {
                         try
                         {
                             RegistroErro = 0;
                             //Carrega a linha mais antiga da tabela de upload que ainda não tenha sido importada
-                            XmlUpload = Contetxo.ERPM_UPLOAD.Where(e => e.IMPORTADO == "N" && e.ENDPOINT == _Endpoint).OrderBy(e => e.REGISTRO).FirstOrDefault();
+                            XmlUpload = Contexto.ERPM_UPLOAD.Where(e => e.IMPORTADO == "N" && e.ENDPOINT == _Endpoint).OrderBy(e => e.REGISTRO).FirstOrDefault();
 
                             //Caso não tenha mais linhas pendentes, o loop é encerrado
                             if (XmlUpload != null)
@@ -152,7 +152,7 @@ namespace WindowsServiceServer.Captura
                                         SqlParameter P1 =  new SqlParameter("@ROWCOUNT", SqlDbType.Int);
                                         P1.Direction = ParameterDirection.Output;
 
-                                        Contetxo.Database.ExecuteSqlCommand(comando, P1);
+                                        Contexto.Database.ExecuteSqlCommand(comando, P1);
                                         if (Convert.ToInt32(P1.Value) > 1)
                                         {
                                             Erro = "Ao processar a " + linha + "ª linha contida no XML, a operação T-SQL de atualização afetou mais de um registro ("+ P1.Value + " registros afetados) da tabela [" + ResultadoTransfXML.Item4 + "] onde o permitido é apenas um, isso ocorre devido a inconsistência na configuração da chave primaria das tabelas envolvidas na replicação, operação cancelada.";
@@ -182,7 +182,7 @@ namespace WindowsServiceServer.Captura
                                 else
                                 {
                                     XmlUpload.IMPORTADO = "S";
-                                    Contetxo.SaveChanges();
+                                    Contexto.SaveChanges();
                                     Transacao.Commit();
                                     Erro = null;
                                 }
@@ -192,7 +192,7 @@ namespace WindowsServiceServer.Captura
                         finally
                         {
                             if (Transacao != null)
-                            { ((IDisposable)Transacao).Dispose(); }
+                            { Transacao.Dispose(); }
                         }
                     }
                 } while (XmlUpload != null);

@@ -38,7 +38,7 @@ namespace WindowsServiceServer.Hubs
                 var task = tcs.Task;
                 if (task == await Task.WhenAny(task, Task.Delay(TimeOut)))
                 {
-                    TResponse response = JsonConvert.DeserializeObject<TResponse>(((object)await task).ToString());
+                    TResponse response = JsonConvert.DeserializeObject<TResponse>((await task).ToString());
                     return response;
                 }
                 else

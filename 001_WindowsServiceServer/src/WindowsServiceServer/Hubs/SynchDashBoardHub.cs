@@ -15,7 +15,7 @@ namespace WindowsServiceServer.Hubs
         {
             var Endpoints = EndpointRetaguardaStatusReplicacaoService.Instance.EndpointCadastradasRetaguarda.Values.ToList();
             var EndpointsConnected = SynchServerHub.CurrentConnections;
-            var Teste = Endpoints.FullGroupJoin(
+            return Endpoints.FullGroupJoin(
                             EndpointsConnected,
                             lc => lc.Endpoint,
                             lh => lh.Endpoint,
@@ -24,7 +24,6 @@ namespace WindowsServiceServer.Hubs
                                 EndPoint = chave,
                                 Status = lh.Count() > 0 ? 1 : 0
                             });
-            return Teste;
         }
         public void JoinToGroup(string GroupName) {
             Groups.Add(this.Context.ConnectionId, GroupName);
